@@ -5,5 +5,5 @@ public enum hand {kLeft, kRight}
 public enum mazeDirectionIndex {kUp, kRight, kDown, kLeft, kRightUp, kRightDown, kLeftUp, kLeftDown}
 public enum roomFeatures {kWallUp = 3, kWallRight = 12, kWallDown = 48, kWallLeft = 192, kDoorUp = 1, kDoorRight = 4, kDoorDown = 16, kDoorLeft = 64, kSecretDoorUp = 2, kSecretDoorRight = 8, kSecretDoorDown = 32, kSecretDoorLeft = 128}
 public enum screenTypeIndex {kBlackScreen, kBlackScreenWithStripe, kWhiteScreen, kWhiteScreenWithStripe, kMazeScreen}
-public enum turnDirection {kLeft, kRight, kAround}
+public enum turnDirection {kLeft, kRight, kAround, kTurnNone}
 public enum wizardFadeType {kBeforeGame, kAfterWizardsImageDefeated, kOnPlayerDeath, kAfterWinning}

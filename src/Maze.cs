@@ -245,7 +245,7 @@ public class Maze : MonoBehaviour {
     }
 
     public mazeDirectionIndex directionAfterTurn(mazeDirectionIndex currentDir, turnDirection turnDir) {
-        int intDir = 0;
+        int intDir = (int)currentDir;
 
         switch (turnDir) {
             case turnDirection.kLeft:
@@ -276,7 +276,7 @@ public class Maze : MonoBehaviour {
 
                 Creature creature = mazeManager.creatureManager.creatureAtPosition(stepPositionInDirection(pos, newDirection), mazeLevel);
                 if (creature != null) {
-                    roomFeatures.Add((0 < creature.attackStrengthMagical) ? dungeonTypeIndex.kMonsterLeftMagic : dungeonTypeIndex.kMonsterLeftCombat);
+                    roomFeatures.Add((0 < creature.attackStrengthMagical) ? dungeonTypeIndex.kPeekingMagicCreatureLeft : dungeonTypeIndex.kPeekingCreatureLeft);
                 }
 
                 break;
@@ -320,7 +320,7 @@ public class Maze : MonoBehaviour {
 
                 Creature creature = mazeManager.creatureManager.creatureAtPosition(stepPositionInDirection(pos, newDirection), mazeLevel);
                 if (creature != null) {
-                    roomFeatures.Add((0 < creature.attackStrengthMagical) ? dungeonTypeIndex.kMonsterRightMagic : dungeonTypeIndex.kMonsterRightCombat);
+                    roomFeatures.Add((0 < creature.attackStrengthMagical) ? dungeonTypeIndex.kPeekingMagicCreatureRight : dungeonTypeIndex.kPeekingCreatureRight);
                 }
 
                 break;

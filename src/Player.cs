@@ -120,7 +120,7 @@ public class Player : MonoBehaviour {
         }
 
         if (damage > powerLevel) {
-            gameController.gameOver();
+            gameController.gameOver(false);
         }
 
         yield return null;

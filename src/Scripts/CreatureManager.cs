@@ -204,6 +204,7 @@ public class CreatureManager : MonoBehaviour
 			creatureObject.transform.parent = maze.transform;
 
 			Creature creature = creatureObject.GetComponent<Creature>();
+			creature.gameController = this.gameController;
 			creature.mazeLevel = currentLevel;
 			creature.mapPosition = new IntVector2(-1, -1);
 			creature.inactive = true;

@@ -301,7 +301,7 @@ public class GraphicsManager : MonoBehaviour {
       foreach (Room r in rooms) {
         float scale = isMoving ? movingScales[roomIndex + (movingBackwards ? 1 : 0)] : normalScales[roomIndex];
         foreach (dungeonTypeIndex roomFeature in r.roomFeatures) {
-          bool magicFlag = (roomFeature >= dungeonTypeIndex.kBlueWall) && (roomFeature <= dungeonTypeIndex.kMagicFloor);
+          bool magicFlag = (roomFeature >= dungeonTypeIndex.kPeekingMagicCreatureLeft) && (roomFeature <= dungeonTypeIndex.kPeekingMagicCreatureRight);
           fadeFactor = calcFadeFactor(litTorch, roomIndex, magicFlag);
           screen.drawVectorListArray(dungeonVLAs[(int)roomFeature], scale, fadeFactor);
         }

@@ -186,7 +186,7 @@ public class GameController : MonoBehaviour {
 			// load new level, continue from there
 
 			climbing = false;
-			currentScreenType = screenTypeIndex.kBlackScreenWithStripe == currentScreenType ? screenTypeIndex.kGameScreenPlayerLookingRightWithGameScreen : screenTypeIndex.kGameScreenPlayerLookingLeftWithGameScreen;
+			currentScreenType = screenTypeIndex.kBlackScreenWithStripe == currentScreenType ? screenTypeIndex.kWhiteScreenWithStripe : screenTypeIndex.kBlackScreenWithStripe;
 			screen.changeToScreen (currentScreenType);
 			int heartIndex = (0 == this.heartIndex ? 1 : 0);
 			startHeart (heartIndex);
@@ -761,7 +761,7 @@ public class GameController : MonoBehaviour {
 			forwardRightLeftBack = 3;
 		} else {
 			forwardRightLeftBack = System.Array.IndexOf (keywords [0].directions, keywords [1]);
-			turn = forwardRightLeftBack == 0 ? turnDirection.kTurnNone : forwardRightLeftBack == 1 ? turnDirection.kTurnRight : turnDirection.kTurnLeft;
+			turn = forwardRightLeftBack == 0 ? turnDirection.kTurnNone : forwardRightLeftBack == 1 ? turnDirection.kRight : forwardRightLeftBack == 2 ? turnDirection.kAround : turnDirection.kLeft;
 			mazeDir = currentMaze.directionAfterTurn (player.facingDirection, turn);
 		}
 
@@ -1024,7 +1024,7 @@ public class GameController : MonoBehaviour {
 	}
 
 	public IEnumerator endGameAnimation(bool won) {
-		yield return StartCoroutine (graphicsManager.fadeWizard (won ? wizardFadeType.kAfterPlayerEscaped : wizardFadeType.kAfterPlayerDefeated));
+		yield return StartCoroutine (graphicsManager.fadeWizard (won ? wizardFadeType.kAfterWinning : wizardFadeType.kOnPlayerDeath));
 		playingGame = false;
 	}
 

@@ -61,7 +61,7 @@ public class Screen : MonoBehaviour {
         applyChanges();
 
         // white on black for the darker screens
-        if (currentScreenTypeIndex <= screenTypeIndex.kGreenScreen) {
+        if (currentScreenTypeIndex <= screenTypeIndex.kBlackScreenWithStripe) {
             foregroundColor = Color.white;
             backgroundColor = Color.black;
         } else {
@@ -265,7 +265,7 @@ public class Screen : MonoBehaviour {
 
     // show or hide the map
     public void showMapScreen(bool show = true) {
-        screenSpriteRenderers[(int) drawableScreenIndex.kMapScreen].gameObject.SetActive(show);
+        screenSpriteRenderers[(int) drawableScreenIndex.kMazeScreen].gameObject.SetActive(show);
         showingMap = show;
     }
 }
