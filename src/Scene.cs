@@ -171,8 +171,8 @@ public class Scene {
 		creature("wrath",              800, 192,  64,   0, 128, 30, 20);
 		creature("galdrog",            1000, 128, 64, 255,  64, 25, 15);
 		creature("stoneGiantWithAxe",  600,   0, 128, 192,  64, 40, 25);
-		creature("wizardsImage",       1000, 255, 32,   0, 128, 20, 15).ignoresItems = true;
-		creature("wizard",             8000, 255, 16,   0,  64, 20, 10).ignoresItems = true;
+		creature("wizardsImage",       1000,  32, 32,   0, 128, 20, 15).ignoresItems = true;
+		creature("wizard",             8000,  32, 16,   0,  64, 20, 10).ignoresItems = true;
 
 		gc.emptyHandItem = item<Item>("emptyHand", "", "", 0, 0, 0, 16, true);
 		torch("torchPine", "PINE", 0, 15, 0, 7, true);
@@ -223,7 +223,7 @@ public class Scene {
 		};
 
 		// players: the new game's on level 0, the demo's on level 2, the loaded game's
-		gc.playerPrefabs = new GameObject[] { player("player", 0, 17, 19, true), player("demoPlayer", 2, 12, 14, true), player("loadedPlayer", 0, 0, 0, false) };
+		gc.playerPrefabs = new GameObject[] { player("player", 0, 17, 19, true, 400), player("demoPlayer", 2, 12, 14, true, 4000), player("loadedPlayer", 0, 0, 0, false, 400) };
 
 		// the demo: commands that the demo player carries out on level 2
 		string[] demo = { "PULL LEFT TORCH", "USE LEFT", "LOOK", "TURN RIGHT", "MOVE", "TURN AROUND", "MOVE FORWARD", "EXAMINE", "LOOK" };
@@ -428,10 +428,10 @@ public class Scene {
 	}
 
 	// a player with its hands and backpack; a new player carries a pine torch and a wooden sword
-	GameObject player(string name, int mazeLevel, int x, int y, bool equipped) {
+	GameObject player(string name, int mazeLevel, int x, int y, bool equipped, int power) {
 		GameObject go = new GameObject(name);
 		Player p = go.AddComponent<Player>();
-		p.powerLevel = 400;
+		p.powerLevel = power;
 		p.mazeLevel = mazeLevel;
 		p.mapPosition = new IntVector2(x, y);
 		p.facingDirection = mazeDirectionIndex.kUp;
