@@ -110,6 +110,7 @@ namespace UnityEngine {
 			Console.CursorVisible = false;
 			Stopwatch clock = Stopwatch.StartNew();
 			double last = 0;
+			string shown = null;
 			while (!quit) {
 				while (!quit && Console.KeyAvailable) {
 					key(Console.ReadKey(true));
@@ -117,8 +118,11 @@ namespace UnityEngine {
 				double now = clock.Elapsed.TotalSeconds;
 				EngineLoop.step((float)(now - last));
 				last = now;
-				Console.SetCursorPosition(0, 0);
-				Console.Write(render());
+				string frame = render();
+				if (frame != shown) {
+					Console.SetCursorPosition(0, 0);
+					Console.Write(shown = frame);
+				}
 				Thread.Sleep(15);
 			}
 			Console.CursorVisible = true;
