@@ -159,7 +159,7 @@ public class Scene {
 		mm.mazePrefab = prefab(new GameObject("maze"));
 		mm.mazePrefab.AddComponent<Maze>();
 		GameObject vfPrefab = prefab(new GameObject("verticalFeature"));
-		vfPrefab.AddComponent<VerticalFeature>().spriteRenderer = vfPrefab.AddComponent<SpriteRenderer>();
+		vfPrefab.AddComponent<VerticalFeature>().spriteRenderer = sprite("icon", vfPrefab);
 		//                    name                  power atkM defM atkP defP move attack
 		creature("spider",             32,    0, 128, 128, 128, 20, 10);
 		creature("viper",              56,    0, 128,  96, 128, 30, 15);
@@ -284,6 +284,7 @@ public class Scene {
 	SpriteRenderer sprite(string name, GameObject parent) {
 		SpriteRenderer sr = component<SpriteRenderer>(name, parent);
 		sr.sprite = blankSprite;
+		sr.enabled = "icon" != name; // map icons show only on the map
 		return sr;
 	}
 

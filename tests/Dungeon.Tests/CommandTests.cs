@@ -239,12 +239,18 @@ public class CommandTests {
 		g.command("USE RIGHT");
 		Assert.False(g.gc.screen.showingMap);
 		scroll.revealed = true;
+		Creature creature = g.gc.mazeManager.creatureManager.creatureLists[0].creatures[0];
+		creature.inactive = false;
+		g.command("DROP LEFT");
+		Item flask = g.gc.currentMaze.itemsOnFloor[0];
 		g.command("USE RIGHT");
 		Assert.True(g.gc.screen.showingMap);
-		Assert.True(g.gc.mazeManager.creatureManager.creatureLists[0].creatures[0].spriteRenderer.enabled);
+		Assert.True(creature.spriteRenderer.enabled);
+		Assert.True(flask.spriteRenderer.enabled);
 		g.type("x");
 		g.run(0.1f);
 		Assert.False(g.gc.screen.showingMap);
+		Assert.False(creature.spriteRenderer.enabled);
 	}
 
 	[Fact]
