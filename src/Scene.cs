@@ -17,7 +17,7 @@ public class Scene {
 	Sprite blankSprite = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), new Vector2(0.5f, 0.5f));
 	VectorListArray[] dungeonVLAs;
 
-	// builds the scene, wakes it and hands it to the console player
+	// builds the scene and wakes it; its console player runs it
 	public static Scene load() {
 		Scene scene = new Scene();
 		EngineLoop.begin(scene.root);

@@ -273,10 +273,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public class PropertyAttribute : Attribute {
-	}
-
-	public class TextAreaAttribute : PropertyAttribute {
+	public class TextAreaAttribute : Attribute {
 		public TextAreaAttribute(int minLines, int maxLines) {
 		}
 	}
