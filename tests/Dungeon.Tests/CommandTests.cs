@@ -156,7 +156,7 @@ public class CommandTests {
 		int damage = g.player.damage;
 		g.command("MOVE");
 		Assert.Equal(before, g.player.mapPosition);
-		Assert.True(g.player.damage > damage - 2);
+		Assert.Equal(damage + g.player.totalWeight / 8 + 3, g.player.damage);
 	}
 
 	[Fact]
@@ -260,6 +260,8 @@ public class CommandTests {
 		g.command("USE LEFT");
 		g.command("PULL RIGHT SWORD");
 		g.command("TURN RIGHT");
+		give(g, "flaskHale", hand.kLeft);
+		g.command("DROP LEFT");
 		g.command("ZSAVE GAME1");
 		IntVector2 position = new IntVector2(g.player.mapPosition);
 		int creatures = g.gc.mazeManager.creatureManager.creatureLists[0].creatures.Count;
@@ -279,5 +281,7 @@ public class CommandTests {
 		Assert.Equal(creatures, restarted.gc.mazeManager.creatureManager.creatureLists[0].creatures.Count);
 		Assert.Equal(creaturePosition, restarted.gc.mazeManager.creatureManager.creatureLists[0].creatures[0].mapPosition);
 		Assert.Equal("EMPTY               WOODEN SWORD", restarted.text(drawableScreenIndex.kStatusScreen, 0));
+		Item floor = Assert.Single(restarted.gc.currentMaze.itemsAtPostion(position));
+		Assert.StartsWith("flaskHale", floor.name);
 	}
 }

@@ -63,6 +63,28 @@ public class RuleTests {
 	}
 
 	[Fact]
+	public void withoutABurningTorchThePlayerHitsOnlyByChance() {
+		Game g = Game.newGame();
+		g.command("PULL RIGHT SWORD");
+		Creature creature = g.gc.mazeManager.creatureManager.creatureLists[0].creatures[0];
+		creature.powerLevel = g.player.powerLevel;
+		creature.mapPosition = new IntVector2(g.player.mapPosition);
+		Func<int> hits = () => {
+			int count = 0;
+			for (int i = 0; i < 40; i++) {
+				creature.damage = g.player.damage = 0;
+				g.command("ATTACK RIGHT", 1.5f);
+				count += creature.damage > 0 ? 1 : 0;
+			}
+			return count;
+		};
+		int dark = hits();
+		g.command("PULL LEFT TORCH");
+		g.command("USE LEFT");
+		Assert.True(hits() > 2 * dark + 10);
+	}
+
+	[Fact]
 	public void theHeartDelayFallsWithDamageToTheFaintingLine() {
 		Game g = Game.newGame();
 		Player p = g.player;
