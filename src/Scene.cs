@@ -346,8 +346,7 @@ public class Scene {
 		c.mapPosition = IntVector2.zero();
 		c.vla = vectors();
 		c.spriteRenderer = sprite("icon", c.gameObject);
-		c.audioPlayer = c.gameObject.AddComponent<AudioSource>();
-		c.audioPlayer.clip = clip(name, 0.2f);
+		c.audioPlayer = sound("sound", c.gameObject, 0.2f);
 		return c;
 	}
 
@@ -365,8 +364,7 @@ public class Scene {
 		i.mapPosition = IntVector2.zero();
 		i.vla = vectors();
 		i.spriteRenderer = sprite("icon", go);
-		i.audioPlayer = go.AddComponent<AudioSource>();
-		i.audioPlayer.clip = clip(name, 0.2f);
+		i.audioPlayer = sound("sound", go, 0.2f);
 		if (isPrefab) {
 			prefab(go);
 		}

@@ -22,12 +22,8 @@ namespace UnityEngine {
 			time = 0;
 			frame = 0;
 			Time.timeScale = 1;
-			List<MonoBehaviour> awakened = new List<MonoBehaviour>();
 			foreach (GameObject root in sceneRoots) {
-				collect(root, awakened);
-			}
-			foreach (MonoBehaviour mb in awakened) {
-				call(mb, "Awake");
+				awaken(root);
 			}
 		}
 

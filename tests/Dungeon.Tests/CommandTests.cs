@@ -19,8 +19,7 @@ public class CommandTests {
 	public void attackKillsTheCreatureAndDropsWhatItCarried() {
 		Game g = Game.newGame();
 		g.command("PULL RIGHT SWORD");
-		g.command("PULL LEFT TORCH");
-		g.command("USE LEFT");
+		g.lightTorch();
 		Creature creature = creatureInRoom(g);
 		Item carried = creature.items[0];
 		List<Creature> creatures = g.gc.mazeManager.creatureManager.creatureLists[0].creatures;
@@ -75,8 +74,7 @@ public class CommandTests {
 		Game g = Game.newGame();
 		g.command("PULL RIGHT SWORD");
 		g.command("DROP RIGHT");
-		g.command("PULL LEFT TORCH");
-		g.command("USE LEFT");
+		g.lightTorch();
 		give(g, "flaskHale", hand.kLeft);
 		g.command("STOW LEFT");
 		creatureInRoom(g);
@@ -130,8 +128,7 @@ public class CommandTests {
 		Game g = Game.newGame();
 		g.command("LOOK");
 		Assert.Equal(0, g.whitePixels(drawableScreenIndex.kTopScreen));
-		g.command("PULL LEFT TORCH");
-		g.command("USE LEFT");
+		g.lightTorch();
 		g.command("LOOK");
 		Assert.True(g.whitePixels(drawableScreenIndex.kTopScreen) > 100);
 	}
@@ -162,8 +159,7 @@ public class CommandTests {
 	[Fact]
 	public void pullTakesFromTheBackpackAndPutsOutALitTorch() {
 		Game g = Game.newGame();
-		g.command("PULL LEFT TORCH");
-		g.command("USE LEFT");
+		g.lightTorch();
 		Assert.NotNull(g.player.litTorch);
 		g.command("PULL RIGHT PINE TORCH");
 		Assert.Equal("TORCH", g.player.rightHand.itemType.name);
@@ -201,8 +197,7 @@ public class CommandTests {
 	[Fact]
 	public void turnChangesTheFacingAndSweepsTheView() {
 		Game g = Game.newGame();
-		g.command("PULL LEFT TORCH");
-		g.command("USE LEFT");
+		g.lightTorch();
 		g.type("TURN RIGHT\n");
 		g.run(0.1f);
 		Assert.Equal(mazeDirectionIndex.kRight, g.player.facingDirection);
@@ -218,8 +213,7 @@ public class CommandTests {
 	[Fact]
 	public void useLightsTorchesDrinksFlasksAndReadsScrolls() {
 		Game g = Game.newGame();
-		g.command("PULL LEFT TORCH");
-		g.command("USE LEFT");
+		g.lightTorch();
 		Assert.Null(g.player.leftHand);
 		Assert.Contains(g.player.litTorch, g.player.backpack);
 
@@ -256,8 +250,7 @@ public class CommandTests {
 	[Fact]
 	public void zsaveAndZloadKeepTheGameAcrossARestart() {
 		Game g = Game.newGame();
-		g.command("PULL LEFT TORCH");
-		g.command("USE LEFT");
+		g.lightTorch();
 		g.command("PULL RIGHT SWORD");
 		g.command("TURN RIGHT");
 		give(g, "flaskHale", hand.kLeft);

@@ -55,6 +55,11 @@ public class Game {
 		}
 	}
 
+	public void lightTorch() {
+		command("PULL LEFT TORCH");
+		command("USE LEFT");
+	}
+
 	// types a command line and lets it run
 	public void command(string line, float seconds = 3) {
 		type(line + "\n");

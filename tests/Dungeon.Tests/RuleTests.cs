@@ -79,8 +79,7 @@ public class RuleTests {
 			return count;
 		};
 		int dark = hits();
-		g.command("PULL LEFT TORCH");
-		g.command("USE LEFT");
+		g.lightTorch();
 		Assert.True(hits() > 2 * dark + 10);
 	}
 

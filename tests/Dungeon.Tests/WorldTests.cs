@@ -83,8 +83,7 @@ public class WorldTests {
 	[Fact]
 	public void aLitTorchBurnsDownAndGoesDead() {
 		Game g = Game.newGame();
-		g.command("PULL LEFT TORCH");
-		g.command("USE LEFT");
+		g.lightTorch();
 		Torch torch = g.player.litTorch;
 		int lit = g.whitePixels(drawableScreenIndex.kTopScreen);
 		Assert.True(g.runUntil(() => "DEAD" == torch.adjective.name, 700));
@@ -97,8 +96,7 @@ public class WorldTests {
 	public void killingTheImageLeadsToLevelThreeAndKillingTheWizardLeavesTheSupremeRing() {
 		Game g = Game.newGame();
 		g.command("PULL RIGHT SWORD");
-		g.command("PULL LEFT TORCH");
-		g.command("USE LEFT");
+		g.lightTorch();
 		g.player.mapPosition = new IntVector2(17, 17);
 		g.command("CLIMB DOWN", 5);
 		g.player.mapPosition = new IntVector2(12, 12);
