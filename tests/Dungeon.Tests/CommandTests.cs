@@ -51,6 +51,13 @@ public class CommandTests {
 		Assert.Equal(0, g.player.mazeLevel);
 		Assert.True(g.gc.heartGroups[0].activeSelf);
 		Assert.Equal(Color.black, g.texture(drawableScreenIndex.kTopScreen).GetPixel(0, 0));
+
+		// a new game begun while the climb's PREPARE! shows starts on level 0
+		g.command("CLIMB DOWN", 0.5f);
+		g.gc.startNewGame(false);
+		g.run(4);
+		Assert.Equal(0, g.player.mazeLevel);
+		Assert.Equal(new IntVector2(17, 19), g.player.mapPosition);
 	}
 
 	[Fact]
@@ -276,5 +283,10 @@ public class CommandTests {
 		Assert.Equal("EMPTY               WOODEN SWORD", restarted.text(drawableScreenIndex.kStatusScreen, 0));
 		Item floor = Assert.Single(restarted.gc.currentMaze.itemsAtPostion(position));
 		Assert.StartsWith("flaskHale", floor.name);
+
+		// the loaded game gains a creature every five minutes too
+		restarted.gc.mazeManager.creatureManager.activateCreaturesOnLevel(-1, true);
+		restarted.run(301);
+		Assert.Equal(creatures + 1, restarted.gc.mazeManager.creatureManager.creatureLists[0].creatures.Count);
 	}
 }

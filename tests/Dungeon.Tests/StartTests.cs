@@ -39,5 +39,9 @@ public class StartTests {
 		g.command("L");
 		Assert.False(g.gc.examineMode);
 		Assert.Equal("", g.text(drawableScreenIndex.kTopScreen, 0));
+		string line = g.text(drawableScreenIndex.kBottomScreen, 1);
+		g.gc.screen.scrollScreenVertically(drawableScreenIndex.kBottomScreen, -8);
+		Assert.Equal("", g.text(drawableScreenIndex.kBottomScreen, 0));
+		Assert.Equal(line, g.text(drawableScreenIndex.kBottomScreen, 2));
 	}
 }

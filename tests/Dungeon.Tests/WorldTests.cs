@@ -43,6 +43,9 @@ public class WorldTests {
 		Assert.False(newcomer.inactive);
 		IntVector2 start = new IntVector2(newcomer.mapPosition);
 		Assert.True(g.runUntil(() => start != newcomer.mapPosition || newcomer.items.Count > 0, 30));
+		g.gc.mazeManager.creatureManager.activateCreaturesOnLevel(-1, true);
+		g.run(301);
+		Assert.Equal(count + 2, g.gc.mazeManager.creatureManager.creatureLists[0].creatures.Count);
 	}
 
 	[Fact]

@@ -114,8 +114,9 @@ public class GraphicsManager : MonoBehaviour {
   private IEnumerator drawTurn(int startX, int endX, int delta, int numTimes = 1) {
     int fadeFactor = calcFadeFactor(gameController.player.litTorch, 0);
     for (int i = 0; i < numTimes; i++) {
+      int minX = Mathf.Min(startX, endX);
       int maxX = Mathf.Max(startX, endX);
-      for (int j = startX; j >= 0 && j <= maxX; j += delta) {
+      for (int j = startX; j >= minX && j <= maxX; j += delta) {
         screen.clearScreen(drawableScreenIndex.kTopScreen);
         screen.drawVectorListArray(dungeonVLAs[16], 127.0f, fadeFactor);
         screen.plotLine(new Vector2(j, turnTopLineY), new Vector2(j, turnBottomLineY), fadeFactor);

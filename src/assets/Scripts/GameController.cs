@@ -158,6 +158,7 @@ public class GameController : MonoBehaviour {
 
 		examineMode = false;
 		wizardDead = false;
+		climbing = false;
 		pauseGame (false);
 		keyboardController.clearBuffer ();
 		generateCreaturePopped = false;
@@ -195,6 +196,7 @@ public class GameController : MonoBehaviour {
 			keyboardController.createPrompt (true);
 			mazeManager.creatureManager.randomizeCreaturePositions (currentMaze);
 			mazeManager.creatureManager.activateCreaturesOnLevel (wizardDead ? -1 : currentMazeLevel, true);
+			StartCoroutine ("generateCreatureTimer");
 			StartCoroutine ("scheduler");
 		} else if (playingGame) {
 			startGame ();
@@ -565,6 +567,7 @@ public class GameController : MonoBehaviour {
 			}
 		}
 
+		player.StartCoroutine ("heartSlowTimer");
 		climbing = true;
 		StopAllCoroutines ();
 		// don't restart new level until player presses spacebar;
@@ -582,11 +585,11 @@ public class GameController : MonoBehaviour {
 		player.backpack.Clear ();
 
 		if (null != player.leftHand) {
-			Destroy (player.leftHand);
+			Destroy (player.leftHand.gameObject);
 			player.leftHand = null;
 		}
 		if (null != player.rightHand) {
-			Destroy (player.rightHand);
+			Destroy (player.rightHand.gameObject);
 			player.rightHand = null;
 		}
 		refreshStatusScreen ();
@@ -1002,6 +1005,7 @@ public class GameController : MonoBehaviour {
 		keyboardController.createPrompt (true);
 		keyboardController.active = true;
 		mazeManager.creatureManager.activateCreaturesOnLevel (wizardDead ? -1 : currentMazeLevel, false);
+		StartCoroutine ("generateCreatureTimer");
 		StartCoroutine ("scheduler");
 	}
 

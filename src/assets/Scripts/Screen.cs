@@ -256,7 +256,7 @@ public class Screen : MonoBehaviour {
             pixelsToScroll.AddRange(screen.GetPixels(scrollArea.x, 
                 scrollArea.y, scrollArea.width, scrollArea.height));
 
-            pixelsToScroll.CopyTo(0, pixels, numPixels < 0 ? myNumPixels : 0, pixelsToScroll.Count);
+            pixelsToScroll.CopyTo(0, pixels, numPixels < 0 ? myNumPixels * screen.width : 0, pixelsToScroll.Count);
         }
 
         // send those back to the screen
