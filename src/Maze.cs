@@ -60,7 +60,7 @@ public class Maze : MonoBehaviour {
         for (int x = 0; x < size.x; x++) {
             positions.Add(new List<byte>());
             for (int y = 0; y < size.y; y++) {
-                positions[x].Add(0xff);
+                positions[x].Add(kWallValue);
             }
         }
     }
@@ -80,7 +80,7 @@ public class Maze : MonoBehaviour {
                 continue;
             }
 
-            if (0xff == getPositionValue(newPostion)) {
+            if (kWallValue == getPositionValue(newPostion)) {
                 if (!enoughWallBuffer(newPostion)) {
                     randomizer.randomDirectionAndDistance(ref directionIndex, ref stepsRemainingInDir, 8);
                     continue;
@@ -105,9 +105,9 @@ public class Maze : MonoBehaviour {
                 IntVector2 position = new IntVector2(x, y);
                 int positionValue = getPositionValue(position);
 
-                if (0xff != positionValue) {
+                if (kWallValue != positionValue) {
                     for (mazeDirectionIndex directionIndex = mazeDirectionIndex.kUp; directionIndex <= mazeDirectionIndex.kLeft; directionIndex += 1) {
-                        if (0xff == getValueInDirection(position, directionIndex)) {
+                        if (kWallValue == getValueInDirection(position, directionIndex)) {
                             positionValue = positionValue | (int)kWallFeatures[(int)directionIndex];
                         }
                     }
@@ -124,7 +124,7 @@ public class Maze : MonoBehaviour {
             IntVector2 position = randomizer.randomMazePosition(32, 32);
             int positionValue = getPositionValue(position);
 
-            if (0xff == positionValue) {
+            if (kWallValue == positionValue) {
                 continue;
             }
 
@@ -147,7 +147,7 @@ public class Maze : MonoBehaviour {
 
     public int getPositionValue(IntVector2 position) {
         if (outOfBounds(position)) {
-            return 0xff;
+            return kWallValue;
         }
         return (int)positions[position.x][position.y];
     }
@@ -345,7 +345,7 @@ public class Maze : MonoBehaviour {
         for (int x = 0; x < size.x; x++) {
             positions.Add(new List<byte>());
             for (int y = 0; y < size.y; y++) {
-                if (positions[x][y] < 0xff) {
+                if (positions[x][y] < kWallValue) {
                     screen.plot(drawableScreenIndex.kMazeScreen, x, y);
                 }
             }

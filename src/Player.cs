@@ -128,7 +128,7 @@ public class Player : MonoBehaviour {
 
     private IEnumerator heartSlowTimer() {
         heartSlowTimerPopped = false;
-        yield return new WaitForSeconds(heartDelay * 0.017f);
+        yield return new WaitForSeconds(heartDelay * GameController.kJiffy);
         heartSlowTimerPopped = true;
     }
 

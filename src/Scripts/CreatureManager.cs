@@ -88,7 +88,7 @@ public class CreatureManager : MonoBehaviour
 			position = maze.randomizer.randomMazePosition(32, 32);
 		} while
 												//to avoid wall
-		(255 == maze.getPositionValue(position)
+		(Maze.kWallValue == maze.getPositionValue(position)
 													//to avoid other creature
 		|| null != creatureAtPosition(position, cList.creatures) 
 													//to avoid wizard on the tower map

@@ -118,7 +118,7 @@ public class GraphicsManager : MonoBehaviour {
       int maxX = Mathf.Max(startX, endX);
       for (int j = startX; j >= minX && j <= maxX; j += delta) {
         screen.clearScreen(drawableScreenIndex.kTopScreen);
-        screen.drawVectorListArray(dungeonVLAs[16], 127.0f, fadeFactor);
+        screen.drawVectorListArray(dungeonVLAs[(int)dungeonTypeIndex.kTurnHorizontalLines], 127.0f, fadeFactor);
         screen.plotLine(new Vector2(j, turnTopLineY), new Vector2(j, turnBottomLineY), fadeFactor);
         screen.applyChanges(drawableScreenIndex.kTopScreen);
         yield return new WaitForSeconds(turnDelay);
@@ -179,7 +179,7 @@ public class GraphicsManager : MonoBehaviour {
 
   private IEnumerator wizFadeBeforeGame() {
     clearStatusAndBottomScreens(true);
-    wizFadeCoroutine = StartCoroutine(wizFader(creatureVLAs[9], true)); // Wizard
+    wizFadeCoroutine = StartCoroutine(wizFader(creatureVLAs[(int)creatureTypeIndex.kWizard], true));
     yield return wizFadeCoroutine;
     yield return StartCoroutine("playWizFadeCrashSound");
     wizFadeCoroutine = null;
@@ -189,7 +189,7 @@ public class GraphicsManager : MonoBehaviour {
     clearBottomScreen();
 
     yield return StartCoroutine("playWizFadeCrashSound");
-    wizFadeCoroutine = StartCoroutine(wizFader(creatureVLAs[9], false)); // Wizard
+    wizFadeCoroutine = StartCoroutine(wizFader(creatureVLAs[(int)creatureTypeIndex.kWizard], false));
     yield return wizFadeCoroutine;
     wizFadeCoroutine = null;
 
@@ -202,7 +202,7 @@ public class GraphicsManager : MonoBehaviour {
     clearStatusAndBottomScreens(false);
 
     screen.clearScreen(drawableScreenIndex.kTopScreen);
-    screen.drawVectorListArray(creatureVLAs[9], 127.0f, 0); // Wizard
+    screen.drawVectorListArray(creatureVLAs[(int)creatureTypeIndex.kWizard], 127.0f, 0);
     screen.applyChanges();
     yield return StartCoroutine("playWizFadeCrashSound");
 
@@ -212,7 +212,7 @@ public class GraphicsManager : MonoBehaviour {
     clearBottomScreen();
 
     yield return StartCoroutine("playWizFadeCrashSound");
-    wizFadeCoroutine = StartCoroutine(wizFader(creatureVLAs[9], false)); // Wizard
+    wizFadeCoroutine = StartCoroutine(wizFader(creatureVLAs[(int)creatureTypeIndex.kWizard], false));
     yield return wizFadeCoroutine;
     wizFadeCoroutine = null;
     StartCoroutine("wizFadeAfterWizardsImageDefeated2");
@@ -225,8 +225,7 @@ public class GraphicsManager : MonoBehaviour {
 
   private IEnumerator wizFadeOnPlayerDeath() {
     clearStatusAndBottomScreens(false);
-    const int wizardIndex = 9;
-    wizFadeCoroutine = StartCoroutine(wizFader(creatureVLAs[wizardIndex], true));
+    wizFadeCoroutine = StartCoroutine(wizFader(creatureVLAs[(int)creatureTypeIndex.kWizard], true));
     yield return wizFadeCoroutine;
     wizFadeCoroutine = null;
 
@@ -236,8 +235,7 @@ public class GraphicsManager : MonoBehaviour {
 
   private IEnumerator wizFadeAfterWinning() {
     clearStatusAndBottomScreens(false);
-    const int cyclopsIndex = 11;
-    wizFadeCoroutine = StartCoroutine(wizFader(creatureVLAs[cyclopsIndex], true));
+    wizFadeCoroutine = StartCoroutine(wizFader(creatureVLAs[(int)creatureTypeIndex.kWizardWithStars], true));
     yield return wizFadeCoroutine;
     wizFadeCoroutine = null;
 

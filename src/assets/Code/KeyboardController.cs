@@ -50,7 +50,7 @@ public class KeyboardController : MonoBehaviour {
     if ((keyNum >= (int)'a') && (keyNum <= (int)'z')) {
       s = keyCode.ToString();
     } else {
-      if ((KeyCode.Return == keyCode) || (271 == (int)keyCode)) {
+      if ((KeyCode.Return == keyCode) || (KeyCode.KeypadEnter == keyCode)) {
         s = kEnterString;
       } else if (KeyCode.Backspace == keyCode) {
         s = kBackspaceString;

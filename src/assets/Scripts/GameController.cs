@@ -95,7 +95,7 @@ public class GameController : MonoBehaviour {
 
 		sharedController = this;
 		bigScreenFrame = screen.screenFrame (drawableScreenIndex.kStatusScreen);
-		statusScreenMaxChars = bigScreenFrame.width / 8 ;
+		statusScreenMaxChars = bigScreenFrame.width / KeyboardController.kCharWidth ;
 
 		vfManager.createFromOrigGameInfo();
 
@@ -555,7 +555,7 @@ public class GameController : MonoBehaviour {
 
 		do{
 			player.mapPosition = currentMaze.randomizer.randomMazePosition (32, 32); // must find open space
-		} while (255 == currentMaze.getPositionValue(player.mapPosition));
+		} while (Maze.kWallValue == currentMaze.getPositionValue(player.mapPosition));
 
 		// Remove all items in backpack except for " a glowing torch"
 		Item[] items = player.backpack.ToArray ();

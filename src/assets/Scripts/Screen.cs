@@ -207,11 +207,11 @@ public class Screen : MonoBehaviour {
 
     public void drawBitmap(drawableScreenIndex screenIndex, Bitmap bitmap, IntVector2 charPos, bool inverse = false) {
         // get our self some coordinates
-        int cy   = charPos.y * 8;
+        int cy   = charPos.y * KeyboardController.kCharHeight;
 
         // draw our character to the offscreen manaually
         foreach(BoolList boolList in bitmap.boolLists) {
-            int cx = charPos.x * 8;
+            int cx = charPos.x * KeyboardController.kCharWidth;
             foreach(bool b in boolList.bools) {
                 plot(screenIndex, cx++, cy, inverse ^ !b);
             }
