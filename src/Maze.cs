@@ -73,24 +73,24 @@ public class Maze : MonoBehaviour {
 
         int roomCount = totalRooms;
         while (0 < roomCount) {
-            IntVector2 newPostion = stepPositionInDirection(position, directionIndex);
+            IntVector2 newPosition = stepPositionInDirection(position, directionIndex);
 
-            if (outOfBounds(newPostion)) {
+            if (outOfBounds(newPosition)) {
                 randomizer.randomDirectionAndDistance(ref directionIndex, ref stepsRemainingInDir, 8);
                 continue;
             }
 
-            if (kWallValue == getPositionValue(newPostion)) {
-                if (!enoughWallBuffer(newPostion)) {
+            if (kWallValue == getPositionValue(newPosition)) {
+                if (!enoughWallBuffer(newPosition)) {
                     randomizer.randomDirectionAndDistance(ref directionIndex, ref stepsRemainingInDir, 8);
                     continue;
                 }
-                setPositionValue(newPostion, 0);
+                setPositionValue(newPosition, 0);
                 roomCount -= 1;
             }
 
             if (0 < roomCount) {
-                position = newPostion;
+                position = newPosition;
                 if (0 == (stepsRemainingInDir -= 1)) {
                     randomizer.randomDirectionAndDistance(ref directionIndex, ref stepsRemainingInDir, 8);
                 }
@@ -216,7 +216,7 @@ public class Maze : MonoBehaviour {
             newRoom.roomFeatures.AddRange(roomDungeonTypeIndexes(pos, player.facingDirection));
 
             newRoom.verticalFeatureVLAs = mazeManager.gameController.vfManager.vlasForVerticalFeature(mazeLevel, pos);
-            newRoom.items = itemsAtPostion(pos);
+            newRoom.items = itemsAtPosition(pos);
             newRoom.creature = mazeManager.creatureManager.creatureAtPosition(pos, mazeLevel);
             rooms.Add(newRoom);
             roomIsTransparent = !examineMode && canSeeInDirection(pos, player.facingDirection);
@@ -233,7 +233,7 @@ public class Maze : MonoBehaviour {
         }
     }
 
-    public List<Item> itemsAtPostion(IntVector2 pos) {
+    public List<Item> itemsAtPosition(IntVector2 pos) {
         List<Item> items = new List<Item>();
         foreach (Item item in itemsOnFloor) {
             if (pos == item.mapPosition) {

@@ -28,7 +28,7 @@ public class CommandTests {
 		}
 		Assert.DoesNotContain(creature, creatures);
 		Assert.Contains(" !!!", g.screenText(drawableScreenIndex.kBottomScreen));
-		Assert.Contains(carried, g.gc.currentMaze.itemsAtPostion(g.player.mapPosition));
+		Assert.Contains(carried, g.gc.currentMaze.itemsAtPosition(g.player.mapPosition));
 		Assert.True(g.player.damage > 0);
 	}
 
@@ -69,7 +69,7 @@ public class CommandTests {
 		Item sword = g.player.rightHand;
 		g.command("DROP RIGHT");
 		Assert.Null(g.player.rightHand);
-		Assert.Contains(sword, g.gc.currentMaze.itemsAtPostion(g.player.mapPosition));
+		Assert.Contains(sword, g.gc.currentMaze.itemsAtPosition(g.player.mapPosition));
 		Assert.Equal(weight - sword.weight, g.player.totalWeight);
 		Assert.Equal("EMPTY                      EMPTY", g.text(drawableScreenIndex.kStatusScreen, 0));
 		g.command("DROP LEFT");
@@ -281,7 +281,7 @@ public class CommandTests {
 		Assert.Equal(creatures, restarted.gc.mazeManager.creatureManager.creatureLists[0].creatures.Count);
 		Assert.Equal(creaturePosition, restarted.gc.mazeManager.creatureManager.creatureLists[0].creatures[0].mapPosition);
 		Assert.Equal("EMPTY               WOODEN SWORD", restarted.text(drawableScreenIndex.kStatusScreen, 0));
-		Item floor = Assert.Single(restarted.gc.currentMaze.itemsAtPostion(position));
+		Item floor = Assert.Single(restarted.gc.currentMaze.itemsAtPosition(position));
 		Assert.StartsWith("flaskHale", floor.name);
 
 		// the loaded game gains a creature every five minutes too

@@ -129,7 +129,7 @@ public class WorldTests {
 		Assert.StartsWith("torchWizardDead", g.player.litTorch.name);
 		Assert.Empty(g.player.backpack);
 		Assert.Null(g.player.rightHand);
-		Item ring = Assert.Single(g.gc.currentMaze.itemsAtPostion(g.player.mapPosition));
+		Item ring = Assert.Single(g.gc.currentMaze.itemsAtPosition(g.player.mapPosition));
 		Assert.StartsWith("ringSupreme", ring.name);
 	}
 

@@ -277,17 +277,17 @@ public class GraphicsManager : MonoBehaviour {
   }
 
   private int calcFadeFactor(Torch litTorch, int range, bool magicFlag = false) {
-    int brghtPower = 7;
+    int brightPower = 7;
     if (null != litTorch) {
       var torchLight = litTorch.calcTorchlight();
-      brghtPower = 7 + range - (magicFlag ? torchLight.x : torchLight.y);
+      brightPower = 7 + range - (magicFlag ? torchLight.x : torchLight.y);
     }
-    if (brghtPower <= 0) {
+    if (brightPower <= 0) {
       return 0;
-    } else if (brghtPower >= 7) {
+    } else if (brightPower >= 7) {
       return 0xff;
     } else {
-      return 1 << (brghtPower - 1);
+      return 1 << (brightPower - 1);
     }
   }
 

@@ -26,8 +26,8 @@ public class Parser : MonoBehaviour {
               if ((null != keywordAdj) && (words.Length > 3)) {
                 keywordObjType = keywordForWord(words[3], objectTypes);
                 if (null != keywordObjType) {
-                  int numAdjs = System.Array.IndexOf(keywordObjType.adjectives, keywordAdj);
-                  if (-1 == numAdjs) {
+                  int adjectiveIndex = System.Array.IndexOf(keywordObjType.adjectives, keywordAdj);
+                  if (-1 == adjectiveIndex) {
                     keywordObjType = null;
                   } else {
                     keywordList.Add(keywordAdj);

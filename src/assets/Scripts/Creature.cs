@@ -88,7 +88,7 @@ public class Creature : MonoBehaviour {
             return false;
         }
 
-        List<Item> itemsAtPos = gameController.currentMaze.itemsAtPostion(mapPosition);
+        List<Item> itemsAtPos = gameController.currentMaze.itemsAtPosition(mapPosition);
         if (0 == itemsAtPos.Count) {
             return false;
         }

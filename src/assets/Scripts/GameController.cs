@@ -379,7 +379,7 @@ public class GameController : MonoBehaviour {
 	}
 		
 	IEnumerator executeCommand(Keyword[] keywords) {
-		instantCommandWithResults execInstantCommandWithReults = null;
+		instantCommandWithResults execInstantCommandWithResults = null;
 		playerCommandTask = null;
 
 		switch (System.Array.IndexOf (keyboardController.parser.commands, keywords [0])) {
@@ -390,13 +390,13 @@ public class GameController : MonoBehaviour {
 			commandClimb (keywords);
 			break;
 		case 2:
-			execInstantCommandWithReults = commandDrop;
+			execInstantCommandWithResults = commandDrop;
 			break;
 		case 3:
 			commandExamine ();
 			break;
 		case 4:
-			execInstantCommandWithReults = commandGet;
+			execInstantCommandWithResults = commandGet;
 			break;
 		case 5:
 			playerCommandTask = StartCoroutine (commandIncant (keywords));
@@ -408,13 +408,13 @@ public class GameController : MonoBehaviour {
 			playerCommandTask = StartCoroutine (commandMove (keywords));
 			break;
 		case 8:
-			execInstantCommandWithReults = commandPull;
+			execInstantCommandWithResults = commandPull;
 			break;
 		case 9:
 			commandReveal (keywords);
 			break;
 		case 10:
-			execInstantCommandWithReults = commandStow;
+			execInstantCommandWithResults = commandStow;
 			break;
 		case 11:
 			playerCommandTask = StartCoroutine (commandTurn (keywords));
@@ -430,8 +430,8 @@ public class GameController : MonoBehaviour {
 			break;
 		}
 
-		if (null != execInstantCommandWithReults) {
-			if (execInstantCommandWithReults (keywords)) {
+		if (null != execInstantCommandWithResults) {
+			if (execInstantCommandWithResults (keywords)) {
 				if (! player.fainted) {
 					keyboardController.createPrompt (false);
 				}
@@ -691,7 +691,7 @@ public class GameController : MonoBehaviour {
 
 	bool commandGet(Keyword[] keywords) {
 		int rightOrLeft = System.Array.IndexOf (keywords [0].directions, keywords [1]);
-		List<Item> items = currentMaze.itemsAtPostion (player.mapPosition);
+		List<Item> items = currentMaze.itemsAtPosition (player.mapPosition);
 
 		if ((0 == rightOrLeft && null != player.leftHand) || (1 == rightOrLeft && null != player.rightHand) || 0 == items.Count) {
 			return false;
