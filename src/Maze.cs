@@ -149,11 +149,11 @@ public class Maze : MonoBehaviour {
         if (outOfBounds(position)) {
             return kWallValue;
         }
-        return (int)positions[position.x][position.y];
+        return positions[position.x][position.y];
     }
 
     public int getPositionValue(int x, int y) {
-        return (int)positions[x][y];
+        return positions[x][y];
     }
 
     public void setPositionValue(IntVector2 position, int value) {

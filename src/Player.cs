@@ -73,9 +73,7 @@ public class Player : MonoBehaviour {
     }
 
     public void calcHeartDelay() {
-        int delay = (64 * powerLevel) / (powerLevel + (2 * damage));
-        delay -= 18;
-        this.heartDelay = delay;
+        this.heartDelay = (64 * powerLevel) / (powerLevel + (2 * damage)) - 18;
     }
 
     public IEnumerator dissipateDamage() {
@@ -151,8 +149,7 @@ public class Player : MonoBehaviour {
     }
 
     private Shield getShieldFromHand(hand h) {
-        Item i = getItemFromHand(h);
-        return (null != i) ? i as Shield : null;
+        return getItemFromHand(h) as Shield;
     }
 
     public PlayerSaveData generateSaveData() {

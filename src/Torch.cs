@@ -24,7 +24,7 @@ public class Torch : Item
         GameObject unrevealedPrefabGameObject = (!revealed && null != this.unrevealedPrefab) ? unrevealedPrefab.gameObject : null;
 
         if (null == unrevealedTorch && unrevealedPrefabGameObject != null) {
-            GameObject go = (GameObject)Instantiate(unrevealedPrefabGameObject, gameObject.transform);
+            GameObject go = Instantiate(unrevealedPrefabGameObject, gameObject.transform);
             unrevealedTorch = go.GetComponent<Torch>();
             unrevealedTorch.burnPopMultiplier = (0 == unrevealedTorch.torchBurnTimerDelay) ? 0 : 60 / unrevealedTorch.torchBurnTimerDelay;
             unrevealedTorch.numBurnPopsRemaining = unrevealedTorch.burnPopMultiplier * unrevealedTorch.burnTime;
@@ -39,7 +39,7 @@ public class Torch : Item
     }
 
     public Torch createFaintTorch() {
-        GameObject go = (GameObject)Instantiate((unrevealedTorch ?? this).gameObject);
+        GameObject go = Instantiate((unrevealedTorch ?? this).gameObject);
         go.name = "faint-" + go.name;
         return go.GetComponent<Torch>();
     }

@@ -47,7 +47,7 @@ public class KeyboardController : MonoBehaviour {
   private string convertKeyEventToString(KeyCode keyCode) {
     string s = " ";
     int keyNum = (int)keyCode;
-    if ((keyNum >= (int)'a') && (keyNum <= (int)'z')) {
+    if ((keyNum >= 'a') && (keyNum <= 'z')) {
       s = keyCode.ToString();
     } else {
       if ((KeyCode.Return == keyCode) || (KeyCode.KeypadEnter == keyCode)) {

@@ -118,7 +118,7 @@ public class GameController : MonoBehaviour {
 
 		// Set creature speed slider from PlayerPrefs, set load into variable
 		creatureSpeed = PlayerPrefs.GetInt ("creatureSpeed", 10);
-		creatureSpeedSlider.value = (float)creatureSpeed;
+		creatureSpeedSlider.value = creatureSpeed;
 	}
 
 	public void creatureSpeedChanged() {
@@ -189,8 +189,7 @@ public class GameController : MonoBehaviour {
 			climbing = false;
 			currentScreenType = screenTypeIndex.kBlackScreenWithStripe == currentScreenType ? screenTypeIndex.kWhiteScreenWithStripe : screenTypeIndex.kBlackScreenWithStripe;
 			screen.changeToScreen (currentScreenType);
-			int heartIndex = (0 == this.heartIndex ? 1 : 0);
-			startHeart (heartIndex);
+			startHeart (0 == heartIndex ? 1 : 0);
 			refreshStatusScreen ();
 			currentMaze.drawPlayersView (player, false, false, false, null);
 			keyboardController.createPrompt (true);
@@ -208,7 +207,7 @@ public class GameController : MonoBehaviour {
 	void startGame() {
 		currentMazeLevel = 0;
 		currentMaze = mazeManager.mazeList [currentMazeLevel];
-		GameObject p = Instantiate (playerPrefabs [0]) as GameObject;
+		GameObject p = Instantiate (playerPrefabs [0]);
 		player = p.GetComponent<Player> ();
 		player.gameController = this;
 
@@ -225,7 +224,7 @@ public class GameController : MonoBehaviour {
 	IEnumerator startDemo() {
 		currentMazeLevel = 2;
 		currentMaze = mazeManager.mazeList [currentMazeLevel];
-		GameObject p = Instantiate (playerPrefabs [1]) as GameObject;
+		GameObject p = Instantiate (playerPrefabs [1]);
 		player = p.GetComponent<Player> ();
 		player.gameController = this;
 
@@ -880,7 +879,7 @@ public class GameController : MonoBehaviour {
 		player.litTorch = torch;
 		player.litTorch.StartCoroutine ("torchBurnTimer");
 		player.putItemInHand (h, null);
-		player.backpack.Add ((Item)torch);
+		player.backpack.Add (torch);
 		torch.transform.parent = player.backpackChild.transform;
 		refreshStatusScreen ();
 		currentMaze.drawPlayersView (player, false, false, examineMode, null);
@@ -987,7 +986,7 @@ public class GameController : MonoBehaviour {
 		wizardDead = saveData.wizardDead;
 
 		Destroy (player.gameObject);
-		GameObject p = Instantiate (playerPrefabs [2]) as GameObject; // loaded game has been already started
+		GameObject p = Instantiate (playerPrefabs [2]); // loaded game has been already started
 		player = p.GetComponent<Player> ();
 		player.gameController = this;
 		player.loadFromSaveData (saveData.player);
@@ -1014,7 +1013,6 @@ public class GameController : MonoBehaviour {
 		graphicsManager.StopAllCoroutines ();
 		player.StopAllCoroutines ();
 
-		graphicsManager.StopAllCoroutines ();
 		mazeManager.creatureManager.activateCreaturesOnLevel (-1, true);
 		StopCoroutine ("generateCreatureTimer");
 		heartBase.SetActive (false);

@@ -152,8 +152,8 @@ public class Screen : MonoBehaviour {
             } else {
                 // in orig code, generate pixelCount + 1 pixels, starting at i
                 // and going to i + (pixelCount + 1)
-                cx += x * ((int) fadeFactor + 1);
-                cy += y * ((int) fadeFactor + 1);
+                cx += x * (fadeFactor + 1);
+                cy += y * (fadeFactor + 1);
 
                // in original code, draw boundary was 32,31 for z, 31,30 for y
                 if (cx >= 0 && cx < screens[0].width && cy >= 0 && cy < screens[0].height) {
